@@ -29,13 +29,13 @@ namespace GuiElements
         public ComPortSelector()
             : this(ComPortMonitor.GetComPorts(), ComPortMonitor.ComPortsObservable, DispatcherScheduler.Current) {}
 
-        public ComPortSelector(ImmutableArray<string> initial, IObservable<ImmutableArray<string>> comportSObservable, IScheduler scheduler)
+        public ComPortSelector(ImmutableArray<string> initial, IObservable<ImmutableArray<string>> comPortsObservable, IScheduler scheduler)
         {
             InitializeComponent();
             ComPortTextOptions = initial.ToArray();
             // Every update puts "None" first, so the list always offers a no-port choice.
             // ObserveOn keeps the setter and the dependency property it touches on the scheduler.
-            comportSObservable.ObserveOn(scheduler).Subscribe(x => { ComPortTextOptions = x.Insert(0, NoComPortText); });
+            comPortsObservable.ObserveOn(scheduler).Subscribe(x => { ComPortTextOptions = x.Insert(0, NoComPortText); });
         }
 
         public IReadOnlyList<string> ComPortTextOptions
