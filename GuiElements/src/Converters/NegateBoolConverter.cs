@@ -17,8 +17,7 @@ namespace GuiElements.Converters
             }
             if (targetType == typeof (bool?))
             {
-                bool? b = (bool?) value;
-                return (!b.HasValue) ? new bool?() : !b.GetValueOrDefault();
+                return !(bool?) value;
             }
             if (targetType == typeof (string))
             {
@@ -40,8 +39,7 @@ namespace GuiElements.Converters
             }
             if (targetType == typeof (bool?))
             {
-                bool? b = (bool?) value;
-                return (!b.HasValue) ? new bool?() : !b.GetValueOrDefault();
+                return !(bool?) value;
             }
             throw new NotSupportedException();
         }
