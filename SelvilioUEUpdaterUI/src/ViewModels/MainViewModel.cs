@@ -14,6 +14,7 @@ using FirstFloor.ModernUI.Presentation;
 using FirstFloor.ModernUI.Windows;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Threading;
+using GuiElements;
 using Selvilio.Logging;
 using Selvilio.UEUpdaterUI.Entities;
 using Selvilio.Utility;
@@ -210,7 +211,7 @@ namespace Selvilio.UEUpdaterUI.ViewModels
         private bool DownloadAllCommandCanExecute(object arg)
         {
             // The port name "None" counts as no port selected.
-            return !string.Equals(SelectedPort, "None", StringComparison.Ordinal) && !string.IsNullOrEmpty(FirmwareFile) && !InProgress && _command != UpdaterManager.Invalid;
+            return !string.Equals(SelectedPort, ComPortSelector.NoComPortText, StringComparison.Ordinal) && !string.IsNullOrEmpty(FirmwareFile) && !InProgress && _command != UpdaterManager.Invalid;
         }
 
         /// <summary>
