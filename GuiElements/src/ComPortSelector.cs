@@ -32,8 +32,8 @@ namespace GuiElements
         public ComPortSelector(ImmutableArray<string> initial, IObservable<ImmutableArray<string>> comPortsObservable, IScheduler scheduler)
         {
             InitializeComponent();
-            ComPortTextOptions = initial.ToArray();
-            // Every update puts "None" first, so the list always offers a no-port choice.
+            ComPortTextOptions = initial.Insert(0, NoComPortText);
+            // The first list and every update put "None" first, so the list always offers a no-port choice.
             // ObserveOn keeps the setter and the dependency property it touches on the scheduler.
             comPortsObservable.ObserveOn(scheduler).Subscribe(x => { ComPortTextOptions = x.Insert(0, NoComPortText); });
         }
