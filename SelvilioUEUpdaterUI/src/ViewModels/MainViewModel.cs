@@ -346,12 +346,13 @@ namespace Selvilio.UEUpdaterUI.ViewModels
 
         /// <summary>
         /// Reloads the package and rebuilds the manager. A missing or unreadable file returns right
-        /// after the hard reset, leaving AboutText empty.
+        /// after the hard reset, leaving AboutText empty and the manager Invalid.
         /// </summary>
         private void FillCommand(bool isForceHardReset)
         {
             ResetStatus(isForceHardReset);
             AboutText = string.Empty;
+            _command = UpdaterManager.Invalid;
 
 
             if (string.IsNullOrEmpty(FirmwareFile) || !File.Exists(FirmwareFile))
@@ -363,8 +364,10 @@ namespace Selvilio.UEUpdaterUI.ViewModels
             {
                 package = FirmwarePackageFile.ReadPackage(FirmwareFile);
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                MessageBox.Show($"Invalid fwpkg file: {e.Message}");
+                LoggingAssistance.LogExceptionDetailToFileOnly(e);
                 return;
             }
 
