@@ -310,7 +310,7 @@ namespace Selvilio.UEUpdaterUI.ViewModels
                 Log.Error($"Error : {ex.Message}");
 
                 CoreString = $" Firmware package failed to update. {ex.Message}";
-                StatusMessage = $"{Entities.StatusMessage.Failed}: {ex.Message}";
+                StatusMessage = $"{Entities.StatusMessage.Failed.GetEnumDescription()}: {ex.Message}";
             }
             finally
             {
